@@ -1,3 +1,4 @@
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 using RandomIdentityGenerator;
@@ -89,5 +90,16 @@ public class IdentityEngineTests : IDisposable
             Assert.True(p.Birthday.Date.AddYears(p.Age) <= today, $"{p.Birthday:d} is not yet {p.Age}");
             Assert.True(p.Birthday.Date.AddYears(p.Age + 1) > today, $"{p.Birthday:d} is over {p.Age}");
         });
+    }
+
+    [Fact]
+    public void Occupations_ComeFromTheEmbeddedJobs_WithTheirFieldAsDepartment()
+    {
+        using var stream = typeof(IdentityEngine).Assembly.GetManifestResourceStream("RandomIdentityGenerator.jobs.json");
+        Assert.NotNull(stream);
+        var jobs = JsonSerializer.Deserialize<JobsDataset>(stream)!.Records;
+
+        Assert.All(new IdentityEngine().GeneratePreview(100, "Acme", "acme.test", _start), p =>
+            Assert.Equal(jobs.First(j => j.JobTitle == p.Occupation).Field, p.Department));
     }
 }

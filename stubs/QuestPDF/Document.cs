@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PdfSharpCore.Drawing;
 using PdfSharpCore.Pdf;
-using QuestPDF.Fluent;
 using QuestPDF.Helpers;
 using QuestPDF.Infrastructure;
 

@@ -149,7 +149,11 @@ namespace QuestPDF.Infrastructure
     {
         private record Word(string Value, XFont Font, TextStyle Style, double Width);
 
-        /// <summary>Splits the spans into words, runs of spaces and newlines, and wraps them into lines of at most width.</summary>
+        /// <summary>
+        /// Splits the spans into words, runs of spaces and newlines, and wraps them into lines of at
+        /// most width. Used is the width taken on the current line; it stays 0 until a word is
+        /// placed there, since spaces at the start of a line are dropped.
+        /// </summary>
         private List<List<Word>> Lines(Layout layout, double width)
         {
             var lines = new List<List<Word>> { new() };
@@ -162,9 +166,9 @@ namespace QuestPDF.Infrastructure
                 {
                     var line = lines[^1];
                     if (token.Value == "\n") { lines.Add(new() { new Word("", font, style, 0) }); used = 0; continue; }
-                    if (token.Value[0] == ' ' && line.All(w => w.Value == "")) continue;
+                    if (token.Value[0] == ' ' && used == 0) continue;
                     double wordWidth = layout.Measure.MeasureString(token.Value, font).Width;
-                    if (token.Value[0] != ' ' && used + wordWidth > width && line.Any(w => w.Value.Trim() != ""))
+                    if (token.Value[0] != ' ' && used > 0 && used + wordWidth > width)
                     {
                         while (line[^1].Value[0] == ' ') line.RemoveAt(line.Count - 1);
                         lines.Add(line = new());

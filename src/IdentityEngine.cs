@@ -141,8 +141,9 @@ namespace RandomIdentityGenerator
                 foreach (var u in faker.GenerateLazy(count))
                 {
                     // Text that may hold commas or quotes goes through t. Codes, numbers, GUIDs
-                    // and yyyy-MM-dd dates are written bare.
-                    writer.WriteLine($"{u.SSN},{u.Gender},{t(u.GivenName)},{t(u.Surname)},{t(u.StreetAddress)},{t(u.City)},{u.State},{u.ZipCode},{t(u.PersonalEmail)},{t(u.CompanyEmail)},{t(u.Username)},{t(u.Password)},{u.TelephoneNumber},{u.Birthday:yyyy-MM-dd},{u.Age},{u.MaritalStatus},{u.Dependents},{u.HireDate:yyyy-MM-dd},{t(u.Occupation)},{t(u.Department)},{u.Salary},{t(u.Company)},{u.BloodType},{u.Latitude},{u.Longitude},{u.Guid},{u.EmployeeId},{u.EmployeeNumber}");
+                    // and yyyy-MM-dd dates are written bare, in the invariant culture so that
+                    // numbers keep a decimal point whatever the machine's culture.
+                    writer.WriteLine(FormattableString.Invariant($"{u.SSN},{u.Gender},{t(u.GivenName)},{t(u.Surname)},{t(u.StreetAddress)},{t(u.City)},{u.State},{u.ZipCode},{t(u.PersonalEmail)},{t(u.CompanyEmail)},{t(u.Username)},{t(u.Password)},{u.TelephoneNumber},{u.Birthday:yyyy-MM-dd},{u.Age},{u.MaritalStatus},{u.Dependents},{u.HireDate:yyyy-MM-dd},{t(u.Occupation)},{t(u.Department)},{u.Salary},{t(u.Company)},{u.BloodType},{u.Latitude},{u.Longitude},{u.Guid},{u.EmployeeId},{u.EmployeeNumber}"));
                 }
             }
         }

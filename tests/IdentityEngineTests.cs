@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
@@ -40,6 +41,19 @@ public class IdentityEngineTests : IDisposable
         Assert.StartsWith("SSN,Gender,GivenName,", lines[0]);
         Assert.Equal(6, lines.Length);
         Assert.All(lines.Skip(1), row => Assert.Contains(",\"Smith, \"\"Jones\"\" & Co\",", row));
+    }
+
+    [Fact]
+    public void ExportToCsv_UnderADecimalCommaCulture_KeepsEveryRowAtTheHeadersFieldCount()
+    {
+        string path = Path.Combine(_dir, "de.csv");
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { new IdentityEngine().ExportToCsv(5, path, "Acme", "acme.test", _start); }
+        finally { CultureInfo.CurrentCulture = culture; }
+
+        var lines = File.ReadAllLines(path);
+        Assert.All(lines.Skip(1), row => Assert.Equal(lines[0].Count(c => c == ','), Regex.Replace(row, "\"[^\"]*\"", "").Count(c => c == ',')));
     }
 
     [Fact]

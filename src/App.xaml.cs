@@ -48,13 +48,13 @@ namespace RandomIdentityGenerator
             string? email = null;
 
             // Flag names match case-insensitively and values are kept as typed, except filetype. A
-            // flag with no value after it, or an unknown flag, is ignored, and a later repeat
-            // overrides an earlier one.
+            // flag with no value after it, an unknown flag or a count that is not a number is
+            // ignored, and a later repeat overrides an earlier one.
             for (int i = 0; i < args.Length; i++)
             {
                 string arg = args[i].ToLower();
                 if (arg == "--outfile" && i + 1 < args.Length) { exportPath = args[++i]; }
-                else if (arg == "--count" && i + 1 < args.Length) { int.TryParse(args[++i], out count); }
+                else if (arg == "--count" && i + 1 < args.Length) { if (int.TryParse(args[++i], out int n)) count = n; }
                 else if (arg == "--filetype" && i + 1 < args.Length) { filetype = args[++i].ToLower(); }
                 else if (arg == "--companyname" && i + 1 < args.Length) { company = args[++i]; }
                 else if (arg == "--domain" && i + 1 < args.Length) { email = args[++i]; }
@@ -81,6 +81,7 @@ namespace RandomIdentityGenerator
             catch (Exception ex)
             {
                 Console.WriteLine("ERROR: " + ex.Message);
+                Environment.Exit(1);
             }
         }
     }

@@ -140,10 +140,10 @@ namespace RandomIdentityGenerator
                 writer.WriteLine("SSN,Gender,GivenName,Surname,StreetAddress,City,State,ZipCode,PersonalEmail,CompanyEmail,Username,Password,TelephoneNumber,Birthday,Age,MaritalStatus,Dependents,HireDate,Occupation,Department,Salary,Company,BloodType,Latitude,Longitude,Guid,EmployeeId,EmployeeNumber");
                 foreach (var u in faker.GenerateLazy(count))
                 {
-                    // Text that may hold commas or quotes goes through t. Codes, numbers, GUIDs
-                    // and yyyy-MM-dd dates are written bare, in the invariant culture so that
+                    // Text that may hold commas or quotes goes through QuoteCsv. Codes, numbers,
+                    // GUIDs and yyyy-MM-dd dates are written bare, in the invariant culture so that
                     // numbers keep a decimal point whatever the machine's culture.
-                    writer.WriteLine(FormattableString.Invariant($"{u.SSN},{u.Gender},{t(u.GivenName)},{t(u.Surname)},{t(u.StreetAddress)},{t(u.City)},{u.State},{u.ZipCode},{t(u.PersonalEmail)},{t(u.CompanyEmail)},{t(u.Username)},{t(u.Password)},{u.TelephoneNumber},{u.Birthday:yyyy-MM-dd},{u.Age},{u.MaritalStatus},{u.Dependents},{u.HireDate:yyyy-MM-dd},{t(u.Occupation)},{t(u.Department)},{u.Salary},{t(u.Company)},{u.BloodType},{u.Latitude},{u.Longitude},{u.Guid},{u.EmployeeId},{u.EmployeeNumber}"));
+                    writer.WriteLine(FormattableString.Invariant($"{u.SSN},{u.Gender},{QuoteCsv(u.GivenName)},{QuoteCsv(u.Surname)},{QuoteCsv(u.StreetAddress)},{QuoteCsv(u.City)},{u.State},{u.ZipCode},{QuoteCsv(u.PersonalEmail)},{QuoteCsv(u.CompanyEmail)},{QuoteCsv(u.Username)},{QuoteCsv(u.Password)},{u.TelephoneNumber},{u.Birthday:yyyy-MM-dd},{u.Age},{u.MaritalStatus},{u.Dependents},{u.HireDate:yyyy-MM-dd},{QuoteCsv(u.Occupation)},{QuoteCsv(u.Department)},{u.Salary},{QuoteCsv(u.Company)},{u.BloodType},{u.Latitude},{u.Longitude},{u.Guid},{u.EmployeeId},{u.EmployeeNumber}"));
                 }
             }
         }
@@ -228,6 +228,6 @@ namespace RandomIdentityGenerator
         /// Wraps a value in double quotes and doubles any quote inside it, as CSV requires, so He
         /// said "hi" becomes "He said ""hi""". A null gives an empty quoted field.
         /// </summary>
-        internal static string t(string? val) => "\"" + val?.Replace("\"", "\"\"") + "\"";
+        internal static string QuoteCsv(string? val) => "\"" + val?.Replace("\"", "\"\"") + "\"";
     }
 }

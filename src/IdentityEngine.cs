@@ -69,14 +69,14 @@ namespace RandomIdentityGenerator
                 .RuleFor(u => u.Gender, f => f.Person.Gender.ToString())
                 .RuleFor(u => u.GivenName, f => f.Person.FirstName)
                 .RuleFor(u => u.Surname, f => f.Person.LastName)
-                .RuleFor(u => u.StreetAddress, f => f.Address.StreetAddress(false))
+                .RuleFor(u => u.StreetAddress, f => f.Address.StreetAddress())
                 .RuleFor(u => u.City, f => f.Address.City())
                 .RuleFor(u => u.State, f => f.Address.StateAbbr())
-                .RuleFor(u => u.ZipCode, f => f.Address.ZipCode(null))
+                .RuleFor(u => u.ZipCode, f => f.Address.ZipCode())
 
                 .RuleFor(u => u.Company, f => !string.IsNullOrWhiteSpace(targetCompany) ? targetCompany.Trim() : f.Company.CompanyName())
 
-                .RuleFor(u => u.PersonalEmail, (f, u) => f.Internet.Email(u.GivenName, u.Surname, null, null))
+                .RuleFor(u => u.PersonalEmail, (f, u) => f.Internet.Email(u.GivenName, u.Surname))
                 .RuleFor(u => u.CompanyEmail, (f, u) => {
                     string domain = string.IsNullOrWhiteSpace(targetDomain) ? Regex.Replace(u.Company, "[^a-zA-Z0-9]", "").ToLower() + ".com" : targetDomain.Trim();
                     string cleanFirst = Regex.Replace(u.GivenName, "[^a-zA-Z0-9]", "");
@@ -84,7 +84,7 @@ namespace RandomIdentityGenerator
                     return $"{cleanFirst}.{cleanLast}@{domain}".ToLower();
                 })
 
-                .RuleFor(u => u.Username, f => f.Internet.UserName(null, null))
+                .RuleFor(u => u.Username, f => f.Internet.UserName())
                 .RuleFor(u => u.Password, f => f.Internet.Password(12, false, "", "@1A"))
                 .RuleFor(u => u.TelephoneNumber, f => f.Phone.PhoneNumberFormat())
                 .RuleFor(u => u.Birthday, f => f.Person.DateOfBirth)

@@ -62,7 +62,7 @@ namespace RandomIdentityGenerator
             // The new label and background stay after copying; nothing resets them while the
             // window is open.
             BtnCopy.Content = "COPIED!";
-            BtnCopy.Background = new SolidColorBrush(System.Windows.Media.Colors.DarkBlue);
+            BtnCopy.Background = new SolidColorBrush(Colors.DarkBlue);
         }
     }
 }

@@ -36,7 +36,7 @@ namespace RandomIdentityGenerator
             {
                 var assembly = Assembly.GetExecutingAssembly();
                 string resourceName = "RandomIdentityGenerator.jobs.json";
-                using (Stream stream = assembly.GetManifestResourceStream(resourceName))
+                using (Stream? stream = assembly.GetManifestResourceStream(resourceName))
                 {
                     if (stream != null)
                     {

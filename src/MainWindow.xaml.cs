@@ -37,8 +37,8 @@ namespace RandomIdentityGenerator
         /// Both counters stay null if their creation throws in the constructor; UpdateTelemetry
         /// then reports 0% CPU and treats all memory as available.
         /// </summary>
-        private PerformanceCounter _cpuCounter;
-        private PerformanceCounter _ramCounter;
+        private PerformanceCounter? _cpuCounter;
+        private PerformanceCounter? _ramCounter;
 
         public MainWindow()
         {

@@ -45,7 +45,7 @@ namespace RandomIdentityGenerator
             int count = 100;
             string filetype = "csv";
             string? company = null;
-            string? email = null;
+            string? domain = null;
 
             // Flag names match case-insensitively and values are kept as typed, except filetype. A
             // flag with no value after it, an unknown flag or a count that is not a number is
@@ -57,12 +57,12 @@ namespace RandomIdentityGenerator
                 else if (arg == "--count" && i + 1 < args.Length) { if (int.TryParse(args[++i], out int n)) count = n; }
                 else if (arg == "--filetype" && i + 1 < args.Length) { filetype = args[++i].ToLower(); }
                 else if (arg == "--companyname" && i + 1 < args.Length) { company = args[++i]; }
-                else if (arg == "--domain" && i + 1 < args.Length) { email = args[++i]; }
+                else if (arg == "--domain" && i + 1 < args.Length) { domain = args[++i]; }
             }
 
             Console.WriteLine($"Target Count : {count}");
             Console.WriteLine($"Company Name : {company ?? "Randomized"}");
-            Console.WriteLine($"Email Domain : {email ?? "Randomized"}");
+            Console.WriteLine($"Email Domain : {domain ?? "Randomized"}");
             Console.WriteLine($"Output File  : {exportPath}");
             Console.WriteLine("Generating identities... please wait.");
 
@@ -73,8 +73,8 @@ namespace RandomIdentityGenerator
                 DateTime start = DateTime.Now.AddYears(-15);
 
                 // Any filetype other than sqlite, including a misspelling, produces CSV.
-                if (filetype == "sqlite") engine.ExportToSqlite(count, exportPath, company, email, start);
-                else engine.ExportToCsv(count, exportPath, company, email, start);
+                if (filetype == "sqlite") engine.ExportToSqlite(count, exportPath, company, domain, start);
+                else engine.ExportToCsv(count, exportPath, company, domain, start);
 
                 Console.WriteLine($"SUCCESS: Exported {count:N0} records.");
             }
